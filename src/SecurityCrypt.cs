@@ -11,6 +11,11 @@ namespace GlobalLib
         private const string eKey = "CHANGEME";
         private static byte[] eIV = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 
+        static SecurityCrypt()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         public static string MD5(string input)
         {
             byte[] bytes = new UTF8Encoding().GetBytes(input);
