@@ -48,39 +48,41 @@ namespace GlobalLib.Tests
             Assert.NotEqual(SecurityCrypt.Encrypt("hello world", "anotherk"), encrypted);
         }
 
-        [Fact]
-        public void StreamsWithKeyMatchEncryptAndComeBack()
+        private static string EncryptThrough(Func<Stream, CryptoStream> getEncryptStream)
         {
             byte[] data = Encoding.UTF8.GetBytes("hello world");
             var dest = new MemoryStream();
-            using (CryptoStream cs = SecurityCrypt.GetEncryptStream(dest, "secretkey1"))
+            using (CryptoStream cs = getEncryptStream(dest))
             {
                 cs.Write(data, 0, data.Length);
             }
-            byte[] encrypted = dest.ToArray();
+            return Convert.ToBase64String(dest.ToArray());
+        }
 
-            Assert.Equal(SecurityCrypt.Encrypt("hello world", "secretkey1"), Convert.ToBase64String(encrypted));
-            using (var reader = new StreamReader(SecurityCrypt.GetDecryptStream(new MemoryStream(encrypted), "secretkey1")))
+        private static string DecryptThrough(Func<Stream, CryptoStream> getDecryptStream, string encrypted)
+        {
+            using (var reader = new StreamReader(getDecryptStream(new MemoryStream(Convert.FromBase64String(encrypted)))))
             {
-                Assert.Equal("hello world", reader.ReadToEnd());
+                return reader.ReadToEnd();
             }
+        }
+
+        [Fact]
+        public void StreamsWithKeyMatchEncryptAndComeBack()
+        {
+            string encrypted = EncryptThrough(dest => SecurityCrypt.GetEncryptStream(dest, "secretkey1"));
+
+            Assert.Equal(SecurityCrypt.Encrypt("hello world", "secretkey1"), encrypted);
+            Assert.Equal("hello world", DecryptThrough(source => SecurityCrypt.GetDecryptStream(source, "secretkey1"), encrypted));
         }
 
         [Fact]
         public void StreamsWithSystemKeyMatchEncryptText()
         {
-            byte[] data = Encoding.UTF8.GetBytes("hello world");
-            var dest = new MemoryStream();
-            using (CryptoStream cs = SecurityCrypt.GetSystemEncryptStream(dest))
-            {
-                cs.Write(data, 0, data.Length);
-            }
+            string encrypted = EncryptThrough(SecurityCrypt.GetSystemEncryptStream);
 
-            Assert.Equal(SecurityCrypt.EncryptText("hello world"), Convert.ToBase64String(dest.ToArray()));
-            using (var reader = new StreamReader(SecurityCrypt.GetSystemDecryptStream(new MemoryStream(dest.ToArray()))))
-            {
-                Assert.Equal("hello world", reader.ReadToEnd());
-            }
+            Assert.Equal(SecurityCrypt.EncryptText("hello world"), encrypted);
+            Assert.Equal("hello world", DecryptThrough(SecurityCrypt.GetSystemDecryptStream, encrypted));
         }
 
         [Fact]
