@@ -49,9 +49,9 @@ namespace GlobalLib
         {
             byte[] byKey = System.Text.Encoding.UTF8.GetBytes(key.Substring(0, 8));
             byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text);
-            DESCryptoServiceProvider des = new DESCryptoServiceProvider();
-            MemoryStream ms = new MemoryStream();
-            CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(byKey, eIV), CryptoStreamMode.Write);
+            using DESCryptoServiceProvider des = new DESCryptoServiceProvider();
+            using MemoryStream ms = new MemoryStream();
+            using CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(byKey, eIV), CryptoStreamMode.Write);
             cs.Write(bytes, 0, bytes.Length);
             cs.FlushFinalBlock();
             return Convert.ToBase64String(ms.ToArray());
@@ -61,9 +61,9 @@ namespace GlobalLib
         {
             byte[] byKey = System.Text.Encoding.UTF8.GetBytes(key.Substring(0, 8));
             byte[] inputByteArray = Convert.FromBase64String(text);
-            DESCryptoServiceProvider des = new DESCryptoServiceProvider();
-            MemoryStream ms = new MemoryStream();
-            CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(byKey, eIV), CryptoStreamMode.Write);
+            using DESCryptoServiceProvider des = new DESCryptoServiceProvider();
+            using MemoryStream ms = new MemoryStream();
+            using CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(byKey, eIV), CryptoStreamMode.Write);
             cs.Write(inputByteArray, 0, inputByteArray.Length);
             cs.FlushFinalBlock();
             return System.Text.Encoding.UTF8.GetString(ms.ToArray());
@@ -202,7 +202,7 @@ namespace GlobalLib
 
         public static string GetRandomPassword(int length, bool upperChars, bool numbers)
         {
-            RandomNumberGenerator random = new RNGCryptoServiceProvider();
+            using RandomNumberGenerator random = new RNGCryptoServiceProvider();
 
             string newpassword = "";
 
@@ -213,11 +213,11 @@ namespace GlobalLib
 
             if ((upperChars | numbers) && length > 3)
             {
-                int upperindex = NextRandom(random, 0, length - 1);
-                int numindex = NextRandom(random, 0, length - 1);
+                int upperindex = NextRandom(random, 0, length);
+                int numindex = NextRandom(random, 0, length);
                 while (numindex == upperindex)
                 {
-                    numindex = NextRandom(random, 0, length - 1);
+                    numindex = NextRandom(random, 0, length);
                 }
 
                 string tmp_password = newpassword;
