@@ -94,7 +94,7 @@ namespace GlobalLib
         }
         private static int ord(char ch)
         {
-            return ((byte[])System.Text.Encoding.GetEncoding(1252).GetBytes(ch.ToString()))[0];
+            return System.Text.Encoding.GetEncoding(1252).GetBytes(ch.ToString())[0];
         }
 
         private static char chr(int i)
