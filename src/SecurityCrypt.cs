@@ -173,9 +173,7 @@ namespace GlobalLib
                 box[j] = tmp;
             }
 
-            int tmpVal = 0;
-
-            for (a = j = i = tmpVal; i < data_length; i++)
+            for (a = j = i = 0; i < data_length; i++)
             {
                 a = (a + 1) % 256;
                 j = (j + box[a]) % 256;
