@@ -20,11 +20,11 @@ namespace GlobalLib
         {
             byte[] bytes = new UTF8Encoding().GetBytes(input);
             var md5 = new MD5CryptoServiceProvider();
-            byte[] htBytes1 = md5.ComputeHash(bytes);
+            byte[] hashBytes = md5.ComputeHash(bytes);
             string s = "";
-            for (int i = 0; i < htBytes1.Length; i++)
+            for (int i = 0; i < hashBytes.Length; i++)
             {
-                s += Convert.ToString(htBytes1[i], 16).PadLeft(2, '0');
+                s += Convert.ToString(hashBytes[i], 16).PadLeft(2, '0');
             }
 
             return s.PadLeft(32, '0');
